@@ -161,6 +161,7 @@ public class ShieldMinion : Minion
                 owner.removeBuff(this.removeBuffName);
             }
         }
+        if (this.skill.deadExplode) this.onDeadExplode();
         base.onDead();
     }
 

@@ -39,6 +39,7 @@ public class ViewModule : NetModuleBase {
 	}
 
 	public void setCamSaturation(float value){
+		Camera.main.GetComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>().saturation = value;
 	}
 
 	private void UNetVersion() {}

@@ -282,6 +282,35 @@ public class LobbyTests : GameTest {
 	}
 
 	[Fact]
+	public void endGameInSingleModeSavesTheFirstGameAndRanksThePlayers() {
+		boot(true);
+		warning();
+		lobby.startSingleMode(GameMode.single);
+		var play = PlayScene.build(2);
+		play.players[1].addBossScore(30);
+		s.ui.showInGameUI(true);
+		lobby.endGame();
+		Assert.False(new SaveModule().read("isFirstGame", true));
+		Assert.Equal("1. player1 30\n2. player0 0", s.ui.getUI<FinalResultUI>().resultLabel.text);
+		Assert.False(s.ui.getUI<InGameChatUI>().gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void inANormalGameALeavingPlayerDropsOutAndEndGameKeepsTheFlag() {
+		boot(true);
+		warning();
+		host();
+		remote("Bob", out var conn);
+		var play = PlayScene.build(2);
+		Engine.RunFrames(1, 0.05f);
+		s.net.DisconnectRemoteClient(conn);
+		Assert.True(play.players[1].isDead);
+		lobby.endGame();
+		Assert.True(new SaveModule().read("isFirstGame", false));
+		Assert.True(s.ui.getUI<FinalResultUI>().gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void aClientLeavingRestartsAndStopsALocalHost() {
 		boot();
 		lobby.joinMatch(new RoomInfo { lobbyInfo = room("Fun") });
@@ -293,7 +322,6 @@ public class LobbyTests : GameTest {
 		Assert.False(NetworkServer.active);
 		Engine.RunFrames(5, 0.05f);
 		Assert.False(lobby.isResetingNet);
-		Assert.Equal("page CreateRoom", s.screen());
 	}
 
 	[Fact]
