@@ -64,6 +64,8 @@ public class RoomInfoSlot : UIBase {
         }
         progressField.text = str;
         lockImg.gameObject.SetActive(false);
+        // A started room is locked: its lock is laid out after the name for a moment.
+        layoutTimer = roomInfo.isStarted ? 0.5f : 0;
     }
 
     void refreshLockPos() {

@@ -129,6 +129,9 @@ public class LobbyTests : GameTest {
 		Assert.Equal(new[] { "", "Zed", "Abe", "Last" }, slots.Select(x => x.roomNameField.text));
 		Assert.Equal(("Bob", "2/4", "3", "Waiting"), (slots[1].hostPlayerField.text, slots[1].playerCountField.text, slots[1].roundCountField.text, slots[1].progressField.text));
 		Assert.Equal(new[] { "Round 2", "Final round" }, slots.Skip(2).Select(x => x.progressField.text));
+		Engine.RunFrames(1, 0.05f);
+		Assert.Equal(new[] { false, false, true, true }, slots.Select(x => x.lockImg.gameObject.activeSelf));
+		Assert.Equal(112, slots[2].lockImg.transform.localPosition.x);
 		DebugModule.info.showAllRoom = true;
 		lobby.listMatch();
 		Engine.RunFrames(1, 0.05f);
