@@ -55,6 +55,7 @@ public class LobbyTests : GameTest {
 		Debug.LogWarning("punch: ID_NAT_TARGET_UNRESPONSIVE");
 		Debug.LogWarning("low disk");
 		Engine.RunFrames(1, 0.05f);
+		Assert.False(s.ui.getUI<WarningUI>().cancelBtn.activeSelf);
 		Assert.Equal(app.getStr("ui_warning_natPunchFaild"), warning());
 		Assert.Equal(new[] { "Warning: low disk" }, app.debugModule.lines);
 		Assert.Contains("Warning: low disk", GUI.drawn);
