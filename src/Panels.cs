@@ -93,9 +93,11 @@ public class CreateRoomUI : MyPanel {
 	}
 }
 
-public class RoomCharUI : MyPanel {
+/// <summary>
+/// A panel with the room's chat: a newline goes only between lines.
+/// </summary>
+public class ChatPanel : MyPanel {
 	public UILabel chatLabel;
-	public UILabel playerListLabel;
 
 	public void clearChatText() {
 		chatLabel.text = string.Empty;
@@ -104,22 +106,17 @@ public class RoomCharUI : MyPanel {
 	public void onChatTextChange(string str) {
 		chatLabel.text += chatLabel.text.Length == 0 ? str : "\n" + str;
 	}
+}
+
+public class RoomCharUI : ChatPanel {
+	public UILabel playerListLabel;
 
 	public void onRefreshPlayerList() {
 		playerListLabel.text = string.Join("\n", myApp.lobbyModule.lobbyPlayerList.Select(p => p.userName));
 	}
 }
 
-public class InGameChatUI : MyPanel {
-	public UILabel chatLabel;
-
-	public void clearChatText() {
-		chatLabel.text = string.Empty;
-	}
-
-	public void onChatTextChange(string str) {
-		chatLabel.text += chatLabel.text.Length == 0 ? str : "\n" + str;
-	}
+public class InGameChatUI : ChatPanel {
 }
 
 public class StartCountDownUI : MyPanel {
