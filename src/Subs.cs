@@ -44,6 +44,11 @@ public class ColliderListener : MonoBehaviour {
 	public Action<object> onEnter;
 	public Action<object> onExit;
 	public List<Entity> list = new List<Entity>();
+	Entity self;
+
+	void Awake() {
+		self = GetComponentInParent<Entity>();
+	}
 
 	// Everything inside enters again.
 	public void restart() {
@@ -51,7 +56,6 @@ public class ColliderListener : MonoBehaviour {
 	}
 
 	void Update() {
-		Entity self = GetComponentInParent<Entity>();
 		list.RemoveAll(e => {
 			bool left = !e || !inside(e);
 			if (left && onExit != null) {
