@@ -82,13 +82,13 @@ namespace UnityEngine {
             foreach (var b in comps.OfType<MonoBehaviour>().ToArray()) {
                 if (b.awoken && !b.destroyed) Engine.send(b, "OnDestroy");
             }
+            if (go is not null) go.transform.parent = null;
             foreach (var c in comps) {
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
                 Engine.behaviours.Remove(c as MonoBehaviour);
-                if (go != null) { c.gameObject.destroyed = true; Engine.objects.Remove(c.gameObject); }
+                if (go is not null) { c.gameObject.destroyed = true; Engine.objects.Remove(c.gameObject); }
             }
-            if (go != null) go.transform.parent = null;
         }
 
         // No scene is ever unloaded here, so there is nothing to keep.

@@ -137,6 +137,13 @@ public class LobbyTests : GameTest {
 		lobby.listMatch();
 		Engine.RunFrames(1, 0.05f);
 		Assert.Equal(7, lobby.roomInfoList.Count);
+		var grid = s.ui.getUI<RoomListUI>().roomInfoContainer.transform;
+		foreach (var all in new[] { false, true }) {
+			DebugModule.info.showAllRoom = all;
+			lobby.listMatch();
+			Engine.RunFrames(1, 0.05f);
+		}
+		Assert.Equal(new[] { 0f, -40, -80, -120, -160, -200, -240 }, Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).localPosition.y));
 		lobby.isRoomListRefreshing = true;
 		Engine.RunFrames(1, 0.05f);
 		Assert.False(s.ui.getUI<RoomListUI>().refreshBtn.GetComponent<UIButton>().isEnabled);

@@ -149,13 +149,15 @@ public class WorldTests : GameTest {
 		Assert.Equal(36f, mapCam.GetComponent<Camera>().orthographicSize);
 		Assert.Equal(-26, sprites[1].sortingOrder);
 		Object.Destroy(sprites[0].gameObject);
+		depth.refresh();
 		depth.transform.position = Vector3.zero;
-		Engine.RunFrames(1, 0.1f);
+		Engine.RunFrames(2, 0.1f);
 		Assert.Equal(0, sprites[1].sortingOrder);
 		var srArr = typeof(SpriteDepthController).GetField("srArr", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		Assert.Single((SpriteRenderer[])srArr.GetValue(depth));
 		Object.Destroy(p0.gameObject);
 		Assert.True(quad == null);
+		Assert.Equal(0, scene.mapIconLayer.transform.childCount);
 		Object.Destroy(scene.mapIconLayer);
 		new GameObject("other").AddComponent<MapIcon>();
 		Assert.Contains("Error: 找不到MapIconLayer", scene.log);
