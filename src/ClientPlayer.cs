@@ -23,6 +23,9 @@ public class ClientPlayer : NetworkBehaviour {
 		if (isLocalPlayer) {
 			lobby.myClientPlayer = this;
 			CmdSetUserName(MyApp.instance.playerAccount.userName);
+		} else if (isServer && MyApp.instance.myGame) {
+			// A connection that reaches the host once its battle has begun is turned away.
+			kick(ExpelType.alreadyStarted);
 		}
 	}
 
@@ -68,8 +71,8 @@ public class ClientPlayer : NetworkBehaviour {
 	/// <summary>
 	/// The kicked player learns why it is dropped, then the server drops its connection.
 	/// </summary>
-	public void kick() {
-		sendRpc(kRpcKick, "Rpc_onKick", w => { });
+	public void kick(ExpelType expel = ExpelType.kickOut) {
+		sendRpc(kRpcKick, "Rpc_onKick", w => w.Write((int)expel));
 		connectionToClient.Disconnect();
 	}
 
@@ -100,7 +103,7 @@ public class ClientPlayer : NetworkBehaviour {
 			reader.ReadString(), reader.ReadByte(), reader.ReadByte(), reader.ReadByte(), reader.ReadBoolean()));
 		RegisterRpcDelegate(typeof(ClientPlayer), kRpcKick, (obj, reader) => {
 			if (((ClientPlayer)obj).isLocalPlayer) {
-				((ClientPlayer)obj).lobby.expel = ExpelType.kickOut;
+				((ClientPlayer)obj).lobby.expel = (ExpelType)reader.ReadInt32();
 			}
 		});
 		NetworkCRC.RegisterBehaviour("ClientPlayer", 0);

@@ -135,9 +135,10 @@ public class FinalResultUI : MyPanel {
 	}
 
 	/// <summary>
-	/// Lists the players from the highest boss score down.
+	/// Lists the players from the highest boss score down; the lobby is on the final page from now on.
 	/// </summary>
 	public void play() {
+		MyApp.instance.lobbyModule.isInFinalPage = true;
 		var ranked = MyApp.instance.myGame.playerInfos.Where(p => p.ent != null).OrderByDescending(p => p.ent.bossScore);
 		resultLabel.text = string.Join("\n", ranked.Select((p, i) => (i + 1) + ". " + p.ent.name + " " + p.ent.bossScore));
 	}

@@ -29,8 +29,12 @@ namespace UnityEngine.Networking
         internal bool isReady = true;
         internal NetworkManager manager;
 
-        // The server drops this remote client's connection.
-        public void Disconnect() { manager.DisconnectRemoteClient(this); }
+        // The server drops this connection: a remote client's, or, on a client, our own (the remote host drops us).
+        public void Disconnect()
+        {
+            if (this == NetworkServer.localConn) manager.DropLocalClient();
+            else manager.DisconnectRemoteClient(this);
+        }
     }
 
     public class NetworkIdentity : MonoBehaviour
@@ -199,7 +203,7 @@ namespace UnityEngine.Networking
         {
             nextConnId = 0;
             NetworkServer.connections.Clear();
-            NetworkServer.connections.Add(NetworkServer.localConn = new NetworkConnection());
+            NetworkServer.connections.Add(NetworkServer.localConn = new NetworkConnection { manager = this });
             return NetworkServer.localConn;
         }
 

@@ -346,9 +346,9 @@ public class LobbyTests : GameTest {
 		foreach (var (expel, last, screen) in cases) {
 			lobby.joinMatch(new RoomInfo { lobbyInfo = room("Fun") });
 			Engine.RunFrames(2, 0.05f);
-			lobby.expel = expel;
 			lobby.lastPage = (int)last;
-			s.net.DropLocalClient();
+			if (expel == ExpelType.disconnect) s.net.DropLocalClient();
+			else lobby.myClientPlayer.kick(expel); // the host's call on this player
 			Assert.Equal(screen, s.screen());
 			Assert.Equal(ExpelType.disconnect, lobby.expel);
 			warning();
@@ -357,11 +357,18 @@ public class LobbyTests : GameTest {
 		var fun = room("Fun");
 		lobby.joinMatch(new RoomInfo { lobbyInfo = fun });
 		Engine.RunFrames(2, 0.05f);
-		lobby.isInFinalPage = true;
+		PlayScene.build(1);
+		lobby.endGame();
 		SteamLobbyDirectory.hostLeave(fun);
 		Engine.RunFrames(1, 0.05f);
 		Assert.Null(warning());
 		Assert.EndsWith(app.getStr("ui_lobby_inFinalPage_roomClose"), lobby.chatString.ToString());
+		Engine.RunFrames(20, 0.05f);
+		host();
+		s.net.ConnectRemoteClient();
+		Engine.RunFrames(1, 0.05f);
+		Assert.Equal(new[] { lobby.myClientPlayer }, lobby.lobbyPlayerList);
+		Assert.Null(warning());
 	}
 
 	[Fact]
