@@ -39,8 +39,13 @@ public class Scene {
 		cc.stealthOverlay = s.camera.GetComponent<ScreenOverlay>();
 		cc.grayscale = s.camera.GetComponent<Grayscale>();
 		cc.antialiasing = s.camera.GetComponent<Antialiasing>();
+		// The follow speeds the scene holds; the battle hands the camera its target.
+		var follow = s.camera.AddComponent<CameraFollow>();
+		follow.speed = 5;
+		follow.minSpeed = 1;
+		follow.movingSpeed = 3;
 		s.camera.SetActive(true);
-		s.camera.AddComponent<CameraFollow>();
+		new GameObject("MapIconCamera").AddComponent<MapIconCamera>();
 		s.mapIconLayer = new GameObject("MapIconLayer");
 
 		var root = inactive("UI Root", null);

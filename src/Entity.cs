@@ -139,6 +139,12 @@ public class Player : Creature {
 
 	public override bool isMine { get { return isSelf; } }
 
+	protected override void start() {
+		base.start();
+		// The camera follows this peer's own player once it enters the battle.
+		if (isSelf) Camera.main.GetComponent<CameraFollow>().target = this;
+	}
+
 	public void addBossScore(int score) {
 		bossScore += score;
 	}

@@ -86,14 +86,26 @@ public class AlarmMask : MonoBehaviour {
 
 	public void fadeIn(float time, Color color) {
 		target = color.a;
-		rate = color.a / time;
 		color.a = 0;
 		GetComponent<SpriteRenderer>().color = color;
+		setRate(time);
 	}
 
 	public void fadeOut(float time) {
 		target = 0;
-		rate = GetComponent<SpriteRenderer>().color.a / time;
+		setRate(time);
+	}
+
+	// A fade over 0 s sets the alpha at once.
+	void setRate(float time) {
+		SpriteRenderer sr = GetComponent<SpriteRenderer>();
+		rate = MathF.Abs(target - sr.color.a) / time;
+		if (time <= 0) {
+			Color c = sr.color;
+			c.a = target;
+			sr.color = c;
+			rate = 0;
+		}
 	}
 
 	void Update() {

@@ -82,21 +82,16 @@ public class WorldTests : GameTest {
 		play(1);
 		var cf = scene.camera.GetComponent<CameraFollow>();
 		var cam = scene.camera.transform;
-		cf.speed = 5;
-		cf.minSpeed = 1;
-		cf.target = p0;
 		p0.pos = new Vector2(2, 0);
 		Engine.RunFrames(1, 0.1f);
 		Assert.Equal(new Vector2(1.0008125f, 0.0008125f), (Vector2)cam.position);
-		cf.speed = 0;
-		Engine.RunFrames(1, 0.1f);
-		Assert.Equal(79 / 72f + 0.0008125f, cam.position.x, 5);
+		Engine.RunFrames(4, 0.1f);
+		Assert.Equal(142 / 72f + 0.0008125f, cam.position.x, 5);
 		p0.pos = new Vector2(1.234f, -2);
 		cf.jumpToTarget();
 		Assert.Equal(new Vector2(89 / 72f + 0.0008125f, -2 + 0.0008125f), (Vector2)cam.position);
 		cf.jumpToPos(new Vector2(5, 5));
 		Assert.Equal(new Vector2(5.0008125f, 5.0008125f), (Vector2)cam.position);
-		cf.speed = 5;
 		cf.shake(1, 5, 0.1f);
 		Engine.RunFrames(2, 0.1f);
 		Assert.True(((Vector2)cam.position - p0.pos).magnitude > 0.05f);
@@ -128,7 +123,7 @@ public class WorldTests : GameTest {
 		icon.setSize(2);
 		icon.setColor(Color.red);
 		icon.setName("p0");
-		var mapCam = new GameObject("mapCam").AddComponent<MapIconCamera>();
+		var mapCam = GameObject.Find("MapIconCamera");
 		var depth = new GameObject("depth").AddComponent<SpriteDepthController>();
 		var sprites = new[] { 0, 1 }.Select(i => new GameObject("s" + i).AddComponent<SpriteRenderer>()).ToArray();
 		foreach (var sr in sprites) {
@@ -424,6 +419,7 @@ public class WorldTests : GameTest {
 		Engine.RunFrames(1, 0);
 		var storm = cast<SummonMinion>(p0, "mage_storm");
 		Engine.RunFrames(1, 1 / 32f);
+		Assert.Equal(0f, storm.alarmMask.GetComponent<SpriteRenderer>().color.a);
 		Assert.Equal(new[] { 95f, 100f, 95f }, new AssetsPoint[] { p1, wall, rock }.Select(a => a.hp));
 		Engine.RunFrames(15, 1 / 32f);
 		Assert.Equal(90f, p1.hp);
