@@ -99,8 +99,9 @@ public class AlarmMask : MonoBehaviour {
 	// A fade over 0 s sets the alpha at once.
 	void setRate(float time) {
 		SpriteRenderer sr = GetComponent<SpriteRenderer>();
-		rate = MathF.Abs(target - sr.color.a) / time;
-		if (time <= 0) {
+		if (time > 0) {
+			rate = MathF.Abs(target - sr.color.a) / time;
+		} else {
 			Color c = sr.color;
 			c.a = target;
 			sr.color = c;
