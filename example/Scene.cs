@@ -94,6 +94,7 @@ public class Scene {
 		countDown.countLabel = widget<UILabel>(countDown, "count");
 		var result = panel<FinalResultUI>(root, "FinalResultUI");
 		result.resultLabel = widget<UILabel>(result, "result");
+		result.backBtn = button(result, "backBtn");
 		menu.gameObject.SetActive(true);
 		root.SetActive(true);
 		return s;

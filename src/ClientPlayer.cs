@@ -19,17 +19,22 @@ public class ClientPlayer : NetworkBehaviour {
 	LobbyModule lobby { get { return MyApp.instance.lobbyModule; } }
 
 	void Start() {
+		if (!isLocalPlayer && isServer && MyApp.instance.myGame) {
+			// A connection that reaches the host once its battle has begun is turned away before it joins the room.
+			kick(ExpelType.alreadyStarted);
+			return;
+		}
 		lobby.addClientPlayer(this);
 		if (isLocalPlayer) {
 			lobby.myClientPlayer = this;
 			CmdSetUserName(MyApp.instance.playerAccount.userName);
-		} else if (isServer && MyApp.instance.myGame) {
-			// A connection that reaches the host once its battle has begun is turned away.
-			kick(ExpelType.alreadyStarted);
 		}
 	}
 
 	void OnDestroy() {
+		if (!lobby.lobbyPlayerList.Contains(this)) {
+			return;
+		}
 		lobby.removeClientPlayer(this);
 		lobby.refreshPlayerListNow = true;
 	}

@@ -129,6 +129,15 @@ public class StartCountDownUI : MyPanel {
 
 public class FinalResultUI : MyPanel {
 	public UILabel resultLabel;
+	public GameObject backBtn;
+
+	protected override void start() {
+		base.start();
+		getEvent(backBtn).onClick = obj => {
+			hide();
+			myApp.lobbyModule.backToLobby();
+		};
+	}
 
 	public void reset() {
 		resultLabel.text = string.Empty;

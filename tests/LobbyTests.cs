@@ -304,6 +304,10 @@ public class LobbyTests : GameTest {
 		Assert.False(new SaveModule().read("isFirstGame", true));
 		Assert.Equal("1. player1 30\n2. player0 0", s.ui.getUI<FinalResultUI>().resultLabel.text);
 		Assert.False(s.ui.getUI<InGameChatUI>().gameObject.activeSelf);
+		lobby.lastPage = (int)UIPageName.MainMenu;
+		Engine.RunFrames(1, 0.05f);
+		s.click("FinalResultUI", "backBtn");
+		Assert.Equal("page MainMenu", s.screen());
 	}
 
 	[Fact]
@@ -316,9 +320,14 @@ public class LobbyTests : GameTest {
 		Engine.RunFrames(1, 0.05f);
 		s.net.DisconnectRemoteClient(conn);
 		Assert.True(play.players[1].isDead);
+		steam.setRoomStarted(true);
 		lobby.endGame();
 		Assert.True(new SaveModule().read("isFirstGame", false));
 		Assert.True(s.ui.getUI<FinalResultUI>().gameObject.activeSelf);
+		Engine.RunFrames(1, 0.05f);
+		s.click("FinalResultUI", "backBtn");
+		Assert.Equal("page Lobby", s.screen());
+		Assert.False(s.ui.getUI<FinalResultUI>().gameObject.activeSelf || steam.current.isStarted || lobby.isInFinalPage);
 	}
 
 	[Fact]
@@ -365,10 +374,12 @@ public class LobbyTests : GameTest {
 		Assert.EndsWith(app.getStr("ui_lobby_inFinalPage_roomClose"), lobby.chatString.ToString());
 		Engine.RunFrames(20, 0.05f);
 		host();
+		var chat = lobby.chatString.ToString();
 		s.net.ConnectRemoteClient();
 		Engine.RunFrames(1, 0.05f);
 		Assert.Equal(new[] { lobby.myClientPlayer }, lobby.lobbyPlayerList);
 		Assert.Null(warning());
+		Assert.Equal(chat, lobby.chatString.ToString());
 	}
 
 	[Fact]
