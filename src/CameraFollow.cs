@@ -25,6 +25,7 @@ public class CameraFollow : MonoBehaviour {
     float shakeDuration;
     float shakeDecreasing;
     bool isMoving;
+    Vector2 moveToPos;
 
     void Awake(){
 		mainCameraTransform = Camera.main.transform;
@@ -88,7 +89,7 @@ public class CameraFollow : MonoBehaviour {
             // speed.
             if (isMoving){
                 currSpeed = movingSpeed;
-                tempPos = Vector2.MoveTowards(tempPos, targetPos, currSpeed * Time.deltaTime);
+                tempPos = Vector2.MoveTowards(tempPos, moveToPos, currSpeed * Time.deltaTime);
             }else if (isShake) {
                 Vector2 shake = targetPos - tempPos;
                 currSpeed = shake.magnitude * shakePower;
@@ -153,11 +154,12 @@ public class CameraFollow : MonoBehaviour {
     }
 
     /// <summary>
-    /// Jumps to formPos, then LateUpdate moves at the given constant speed toward the target until
+    /// Jumps to formPos, then LateUpdate moves at the given constant speed toward toPos until
     /// stopMove is called.
     /// </summary>
     public void moveTo(Vector2 formPos, Vector2 toPos, float speed) {
         isMoving = true;
+        moveToPos = toPos;
         jumpToPos(formPos);
         movingSpeed = speed;
     }

@@ -726,9 +726,9 @@ public class LobbyModule : ModuleBase
                 break;
             }
         }
-        // Only human players count here, and robotCount is not added. An empty list passes the
-        // ready loop but fails the Count > 1 check.
-        if(isServer && allReady && lobbyPlayerList.Count == playerCount && lobbyPlayerList.Count > 1)
+        // Robots fill slots and are always ready. An empty list passes the ready loop but fails
+        // the Count > 1 check.
+        if(isServer && allReady && lobbyPlayerList.Count + robotCount == playerCount && lobbyPlayerList.Count > 1)
         {
             MyApp.instance.lobbyModule.startCountDown();
         }

@@ -41,7 +41,7 @@ public class MaterialMgr : MonoBehaviour {
         if (m.HasProperty("_Color")) {
             defaultMat.color = m.color;
         }
-        defaultMat.tex = GetComponent<Renderer>().material.GetTexture(0);
+        defaultMat.tex = GetComponent<Renderer>().material.mainTexture;
         dic.Add(defaultMat.name, defaultMat);
         currName = "default";
     }
@@ -58,15 +58,15 @@ public class MaterialMgr : MonoBehaviour {
                     m.shader = defaultMat.shader;
                 }
                 if (info.tex) {
-                    m.SetTexture(0, info.tex);
+                    m.mainTexture = info.tex;
                 } else {
-                    m.SetTexture(0, defaultMat.tex);
+                    m.mainTexture = defaultMat.tex;
                 }
                 m.color = info.color;
             } else {
                 m.shader = defaultMat.shader;
                 m.color = defaultMat.color;
-                m.SetTexture(0, defaultMat.tex);
+                m.mainTexture = defaultMat.tex;
             }
             currName = name;
         }

@@ -13,23 +13,25 @@ public class SpriteDepthController : MonoBehaviour {
 		doRefresh = true;
 	}
 	void LateUpdate () {
+		bool refreshed = doRefresh;
 		if (doRefresh){
 			// Renderers are collected lazily on the frame after refresh(), so call it after adding
 			// children.
 			srArr = GetComponentsInChildren<SpriteRenderer>();
 			doRefresh = false;
 		}
-        refreshDepth();
+        refreshDepth(refreshed);
 	}
 
-	void refreshDepth(){
+	void refreshDepth(bool refreshed){
         // Lower on screen gives a higher order, drawn in front. y counts ten steps per unit, x
         // one, e.g. y 2.35, x 3.7 → -23 - 3 = -26.
         int baseOffset = -Mathf.FloorToInt((transform.position.y + offset) * 10);
         int baseOffsetX = -Mathf.FloorToInt(transform.position.x);
         int newOrder = baseOffsetX + baseOffset;
-		// Renderers are written and destroyed ones pruned only when the computed order changes.
-		if (order != newOrder){
+		// Renderers are written and destroyed ones pruned when the computed order changes or after
+		// a refresh.
+		if (refreshed || order != newOrder){
 			order = newOrder;
 			if (srArr != null){
 				bool doScan = false;

@@ -80,7 +80,8 @@ public class SummonMinion : Minion
                 this.alarmMask.fadeOut(lifeTime * 0.25f);
             }, lifeTime * 0.75f);
         }
-        // A positive duration turns the rims off once it has elapsed.
+        // A positive duration turns the rims off once it has elapsed, and rate damage pulses from
+        // then on.
         if (0f < this.hurtDurationTime)
         {
             this.invoke(new Action(this.offRim), this.hurtDurationTime);
@@ -144,9 +145,11 @@ public class SummonMinion : Minion
     {
         if (this.innerColl)
         {
-            this.innerColl.gameObject.SetActive(false);
+            // With rate damage the inner rim stays on at size 0 for the pulses.
+            this.innerColl.gameObject.SetActive(this.isRateHurt);
             if (this.isRateHurt)
             {
+                this.innerColl.size = 0f;
                 if (0.05f > this.hurtRate)
                 {
                     this.hurtRate = 0.1f;
@@ -235,8 +238,9 @@ public class SummonMinion : Minion
     protected Player searchNearestPlayer(float maxValue = 25f)
     {
         Player player = null;
-        // Skips empty slots, the owner and dead players. maxValue shrinks to the best value so
-        // far, so the closest player under the limit wins, or null if none qualifies.
+        // Skips empty slots, the owner and dead players. maxValue is squared like the distances and
+        // shrinks to the best value so far, so the closest player under the limit wins, or null.
+        maxValue *= maxValue;
         foreach (PlayerInfo info in this.myGame.playerInfos)
         {
             Player ent = info.ent;
@@ -378,9 +382,9 @@ public class SummonMinion : Minion
         // With isCancelByCollide, touching a creature ends the hazard and sends the boss score
         // instead of running the follow-up skill. Setting isDoPerformNextSkill stops onDead from
         // running the death explosion.
-        if (this.isCancelByCollide && !this.isDead)
+        if (this.isCancelByCollide)
         {
-            if (ap is Creature)
+            if (ap is Creature && !this.isDead)
             {
                 this.isDoPerformNextSkill = true;
                 this.CallRpc_onBossScoreCollide(ap.gameObject);

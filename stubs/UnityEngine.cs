@@ -517,17 +517,15 @@ namespace UnityEngine {
     public class Material : Object {
         public Shader shader;
         public Color color = Color.white;
-        Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
+        public Texture mainTexture;
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) {
             if (source == null) return;
             shader = source.shader;
             color = source.color;
-            textures = new Dictionary<int, Texture>(source.textures);
+            mainTexture = source.mainTexture;
         }
         public bool HasProperty(string name) { return shader != null && shader.properties.Contains(name); }
-        public Texture GetTexture(int nameID) { return textures.TryGetValue(nameID, out var t) ? t : null; }
-        public void SetTexture(int nameID, Texture value) { textures[nameID] = value; }
     }
 
     public class Texture : Object { }

@@ -246,9 +246,9 @@ public class LobbyTests : GameTest {
 		lobby.setReady(true);
 		Engine.RunFrames(50, 0.1f);
 		Assert.Null(s.net.networkSceneName);
-		lobby.playerCount = 2;
 		s.net.DisconnectRemoteClient(conn);
 		remote("Cat", out conn);
+		Assert.True(lobby.addRobot());
 		Engine.RunFrames(50, 0.1f);
 		Assert.Null(s.net.networkSceneName);
 		DebugModule.info.skipCountdown = true;

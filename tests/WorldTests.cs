@@ -100,10 +100,10 @@ public class WorldTests : GameTest {
 		cf.moveTo(Vector2.zero, new Vector2(9, 9), 1);
 		p0.pos = new Vector2(2, 0);
 		Engine.RunFrames(10, 0.1f);
-		Assert.Equal(1.0008125f, cam.position.x, 5);
+		Assert.Equal(new Vector2(51 / 72f + 0.0008125f, 51 / 72f + 0.0008125f), (Vector2)cam.position);
 		cf.stopMove();
 		Engine.RunFrames(1, 0.1f);
-		Assert.Equal(1.5008125f, cam.position.x, 5);
+		Assert.Equal(97 / 72f + 0.0008125f, cam.position.x, 5);
 		cf.target = null;
 		cf.jumpToTarget();
 		Assert.Contains("Warning: camera follow 's target is null", scene.log);
@@ -143,13 +143,18 @@ public class WorldTests : GameTest {
 		Assert.False(quad.activeSelf);
 		Assert.Equal(36f, mapCam.GetComponent<Camera>().orthographicSize);
 		Assert.Equal(-26, sprites[1].sortingOrder);
+		var late = new GameObject("late").AddComponent<SpriteRenderer>();
+		late.transform.parent = depth.transform;
+		depth.refresh();
+		Engine.RunFrames(2, 0.1f);
+		Assert.Equal(-26, late.sortingOrder);
 		Object.Destroy(sprites[0].gameObject);
 		depth.refresh();
 		depth.transform.position = Vector3.zero;
 		Engine.RunFrames(2, 0.1f);
 		Assert.Equal(0, sprites[1].sortingOrder);
 		var srArr = typeof(SpriteDepthController).GetField("srArr", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		Assert.Single((SpriteRenderer[])srArr.GetValue(depth));
+		Assert.Equal(2, ((SpriteRenderer[])srArr.GetValue(depth)).Length);
 		Object.Destroy(p0.gameObject);
 		Assert.True(quad == null);
 		Assert.Equal(0, scene.mapIconLayer.transform.childCount);
@@ -260,17 +265,18 @@ public class WorldTests : GameTest {
 		mgo.SetActive(false);
 		var sr = mgo.AddComponent<SpriteRenderer>();
 		var tex = new Texture();
+		var tex2 = new Texture();
 		sr.sharedMaterial = new Material(new Shader("sprite", "_Color")) { color = new Color(0, 1, 0) };
-		sr.sharedMaterial.SetTexture(0, tex);
+		sr.sharedMaterial.mainTexture = tex;
 		var mm = mgo.AddComponent<MaterialMgr>();
 		var flash = new Shader("flash");
-		mm.arr = new[] { new MaterialInfo { name = "flash", shader = flash, color = Color.red } };
+		mm.arr = new[] { new MaterialInfo { name = "flash", shader = flash, tex = tex2, color = Color.red } };
 		mgo.SetActive(true);
 		var m = sr.material;
 		MaterialMgr.switchTo(new[] { mm }, "flash");
-		Assert.True(m.shader == flash && m.GetTexture(0) == tex && m.color.Equals(Color.red));
+		Assert.True(m.shader == flash && m.mainTexture == tex2 && m.color.Equals(Color.red));
 		mm.switchTo("unknown");
-		Assert.True(m.shader == sr.sharedMaterial.shader && m.GetTexture(0) == tex && m.color.Equals(new Color(0, 1, 0)));
+		Assert.True(m.shader == sr.sharedMaterial.shader && m.mainTexture == tex && m.color.Equals(new Color(0, 1, 0)));
 
 		var font = new GameObject("font").AddComponent<FontLang>();
 		var en = new GameObject("en").AddComponent<UIFont>();
@@ -392,6 +398,7 @@ public class WorldTests : GameTest {
 	public void bombEndsOnContactWithScoreOrExplodesAtDeath() {
 		play();
 		var bomb = ps.game.data.getSkillData("blueDragon_bomb", 0);
+		p2.pos = p1.pos;
 		cast<SummonMinion>(ps.boss, "blueDragon_bomb", p1);
 		ps.game.battleModule.sysSummon(ps.boss, new UseSkillRequest { skill = bomb }, new Vector2(20, 20));
 		var wisp = cast<SummonMinion>(p0, "blueDragon_wisp");
@@ -431,6 +438,12 @@ public class WorldTests : GameTest {
 		Engine.RunFrames(16, 1 / 32f);
 		Assert.Equal(85f, p1.hp);
 		Assert.Equal(0.1f, cast<SummonMinion>(p0, "mage_drizzle").hurtRate);
+		ps.game.data.getSkillData("mage_storm", 0).props["hurtDurationTime"] = 1.0;
+		p2.pos = new Vector2(10, 0);
+		p1.pos = new Vector2(10.5f, 0);
+		cast<SummonMinion>(p2, "mage_storm");
+		Engine.RunFrames(48, 1 / 32f);
+		Assert.Equal(75f, p1.hp);
 	}
 
 	[Fact]
