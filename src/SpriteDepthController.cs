@@ -13,17 +13,16 @@ public class SpriteDepthController : MonoBehaviour {
 		doRefresh = true;
 	}
 	void LateUpdate () {
-		bool refreshed = doRefresh;
 		if (doRefresh){
 			// Renderers are collected lazily on the frame after refresh(), so call it after adding
 			// children.
 			srArr = GetComponentsInChildren<SpriteRenderer>();
-			doRefresh = false;
 		}
-        refreshDepth(refreshed);
+        refreshDepth();
+		doRefresh = false;
 	}
 
-	void refreshDepth(bool refreshed){
+	void refreshDepth(){
         // Lower on screen gives a higher order, drawn in front. y counts ten steps per unit, x
         // one, e.g. y 2.35, x 3.7 → -23 - 3 = -26.
         int baseOffset = -Mathf.FloorToInt((transform.position.y + offset) * 10);
@@ -31,7 +30,7 @@ public class SpriteDepthController : MonoBehaviour {
         int newOrder = baseOffsetX + baseOffset;
 		// Renderers are written and destroyed ones pruned when the computed order changes or after
 		// a refresh.
-		if (refreshed || order != newOrder){
+		if (doRefresh || order != newOrder){
 			order = newOrder;
 			if (srArr != null){
 				bool doScan = false;
