@@ -154,13 +154,13 @@ public class CameraFollow : MonoBehaviour {
     }
 
     /// <summary>
-    /// Jumps to formPos, then LateUpdate moves at the given constant speed toward toPos until
+    /// Jumps to fromPos, then LateUpdate moves at the given constant speed toward toPos until
     /// stopMove is called.
     /// </summary>
-    public void moveTo(Vector2 formPos, Vector2 toPos, float speed) {
+    public void moveTo(Vector2 fromPos, Vector2 toPos, float speed) {
         isMoving = true;
         moveToPos = toPos;
-        jumpToPos(formPos);
+        jumpToPos(fromPos);
         movingSpeed = speed;
     }
 

@@ -165,7 +165,7 @@ public class CharacterAnimAdapter : MonoBehaviour {
 	}
 	public void setDir(Vector2 _dir){
 		float angle = MyUtility.v2ToAngle (_dir);
-		int orign = dir;
+		int origin = dir;
 		// Angle bands: below 45 or above 315 is back, 45–135 side, 135–225 front, and the rest is
 		// mirrored side.
 		if (angle < 45 || angle > 315){
@@ -177,7 +177,7 @@ public class CharacterAnimAdapter : MonoBehaviour {
 		}else {
 			dir = 3;
 		}
-		if (dir != orign){
+		if (dir != origin){
 			if (dir == FRONT){
 				sprites[BACK].enabled = false;
 				sprites[SIDE].enabled = false;

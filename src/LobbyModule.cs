@@ -80,14 +80,14 @@ public class LobbyModule : ModuleBase
             return;
         }
         _isStartCountDown = true;
-        var coutDownUI = ui.getUI<StartCountDownUI>();
-        coutDownUI.setCountDown(count);
-        coutDownUI.show();
+        var countDownUI = ui.getUI<StartCountDownUI>();
+        countDownUI.setCountDown(count);
+        countDownUI.show();
         if (count == 0)
         {
             // The hide waits 1.1 s so the final "0" stays on screen a little longer than one
             // countdown step.
-            invoke(() => { coutDownUI.hide(); }, 1.1f);
+            invoke(() => { countDownUI.hide(); }, 1.1f);
 
         }
         soundMod.play(new SoundRequest("system_custom_clock"));
@@ -537,12 +537,12 @@ public class LobbyModule : ModuleBase
         ui.getUI<RoomListUI>().refresh();
     }
 
-    void onListMatch(List<MatchDesc> matchs)
+    void onListMatch(List<MatchDesc> matches)
     {
         roomInfoList.Clear();
-        for (int i = 0; i < matchs.Count; i++)
+        for (int i = 0; i < matches.Count; i++)
         {
-            var match = matchs[i];
+            var match = matches[i];
             var rm = new RoomInfo();
             rm.match = match;
             var name = match.name;
@@ -778,8 +778,8 @@ public class LobbyModule : ModuleBase
         steam.lobby.leaveLobby();
         robotCount = 0;
         ui.getUI<RoomListUI>().enableJoinButton();
-        var coutDownUI = ui.getUI<StartCountDownUI>();
-        coutDownUI.hide();
+        var countDownUI = ui.getUI<StartCountDownUI>();
+        countDownUI.hide();
         _isStartCountDown = false;
         MyApp.instance.gameMode = GameMode.normal;
 
@@ -868,7 +868,7 @@ public class LobbyModule : ModuleBase
         myClientPlayer.changeRoomState(roomName, (byte)playerCount, (byte)roundCount, (byte)robotCount, isPrivateGame);
     }
 
-    void md()
+    void resetNet()
     {
         isResetingNet = true;
         net.StartHost();

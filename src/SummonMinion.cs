@@ -20,8 +20,8 @@ public class SummonMinion : Minion
     public float hurtRate;
     [ShowInInspector("警告範圍的透明度")]
     public float alarmAlpha = 0.5f;
-    private float chagneRotateTime;
-    private float chagneRotateRate;
+    private float changeRotateTime;
+    private float changeRotateRate;
     [ShowInInspector("警告範圍")]
     public AlarmMask alarmMask;
     [ShowInInspector("innerColl")]
@@ -209,8 +209,8 @@ public class SummonMinion : Minion
         // Only the owning peer moves the hazard.
         if (this.isMine && this.isAutoMove)
         {
-            this.chagneRotateTime += Time.deltaTime;
-            if (this.chagneRotateTime >= this.chagneRotateRate)
+            this.changeRotateTime += Time.deltaTime;
+            if (this.changeRotateTime >= this.changeRotateRate)
             {
                 // A random turn of up to ±180 degrees (±0.5 * 360).
                 float z = MyUtility.random(-0.5f, 0.5f) * 360f;
@@ -228,8 +228,8 @@ public class SummonMinion : Minion
                     }
                 }
                 // The next change of direction comes after 0.4 to 1.8 seconds.
-                this.chagneRotateRate = MyUtility.random(0.4f, 1.8f);
-                this.chagneRotateTime = 0f;
+                this.changeRotateRate = MyUtility.random(0.4f, 1.8f);
+                this.changeRotateTime = 0f;
             }
             this.pos += (this.dir.normalized * this.skill.speed) * Time.deltaTime;
         }
@@ -256,11 +256,11 @@ public class SummonMinion : Minion
             {
                 continue;
             }
-            float single = base.distanceSqu(this, ent);
-            if (single < maxValue)
+            float disSqu = base.distanceSqu(this, ent);
+            if (disSqu < maxValue)
             {
                 player = ent;
-                maxValue = single;
+                maxValue = disSqu;
             }
         }
         return player;
