@@ -29,7 +29,7 @@ public class CameraFollow : MonoBehaviour {
 
     void Awake(){
 		mainCameraTransform = Camera.main.transform;
-		tempPos = (Vector2)mainCameraTransform.position;
+		tempPos = mainCameraTransform.position;
 		cc = GetComponent<CamController>();
         defaultMovingSpeed = movingSpeed;
     }

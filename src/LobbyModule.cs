@@ -335,8 +335,7 @@ public class LobbyModule : ModuleBase
 
             // The Steam lobby is always created with 8 slots. The room's own limit is playerCount,
             // which onCreateLobby stores in the lobby data.
-            var rP = 8;
-            steam.lobby.createLobby(rP, privateStatus);
+            steam.lobby.createLobby(8, privateStatus);
 
         }
     }

@@ -8,17 +8,12 @@ public class ServantMinion : Minion
 {
     public bool isRunDeadEvent;
 
-    public ServantMinion()
-    {
-    }
-
-    // Methods
     protected override void start()
     {
         base.start();
         // Thirty health for a single player plus 35 per extra player; with 4 players that is 30 +
         // 35 * 3 = 135.
-        this.hpMax = 30 + 0x23 * (this.myGame.playerInfos.Length - 1);
+        this.hpMax = 30 + 35 * (this.myGame.playerInfos.Length - 1);
         this.hp = this.hpMax;
         // Cleared elsewhere to let the minion die without casting its death skill.
         this.isRunDeadEvent = true;
@@ -42,15 +37,14 @@ public class ServantMinion : Minion
         {
             // Only health actually lost counts toward the attacker's boss score. A rise in health
             // is clamped to 0, and fractions are floored, so 7.9 lost gives 7 points.
-            float num = beforeHp - afterHp;
-            if (num < 0f)
+            float hpLost = beforeHp - afterHp;
+            if (hpLost < 0f)
             {
-                num = 0f;
+                hpLost = 0f;
             }
-            player.addBossScore(Mathf.FloorToInt(num));
+            player.addBossScore(Mathf.FloorToInt(hpLost));
         }
-        string name = "char_hurt_hitWall";
-        this.playSound(name, 1f, 1f);
+        this.playSound("char_hurt_hitWall", 1f, 1f);
         base.onHurt(attackInfo, beforeHp, afterHp);
     }
 

@@ -12,11 +12,6 @@ public class ShadowAvatar : Creature
     private float time;
     public bool isInBush;
 
-    public ShadowAvatar()
-    {
-    }
-
-    // Properties
     public override bool isVisible
     {
         get
@@ -30,7 +25,6 @@ public class ShadowAvatar : Creature
         }
     }
 
-    // Methods
     protected override void awake()
     {
         base.awake();

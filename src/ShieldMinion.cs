@@ -32,11 +32,6 @@ public class ShieldMinion : Minion
     public bool followOwner;
     private static int kRpcRpc_onBlock;
 
-    public ShieldMinion()
-    {
-    }
-
-    // Methods
     protected override void awake()
     {
         base.awake();
@@ -59,8 +54,7 @@ public class ShieldMinion : Minion
             {
                 if (entity != this)
                 {
-                    string strB = entity.kindID;
-                    if (this.skill.str != strB)
+                    if (this.skill.str != entity.kindID)
                     {
                         continue;
                     }

@@ -50,11 +50,6 @@ public class SummonMinion : Minion
     protected float blackHoleSize;
     private static int kRpcRpc_onBossScoreCollide;
 
-    public SummonMinion()
-    {
-    }
-
-    // Methods
     protected override void awake()
     {
         base.awake();
@@ -214,7 +209,7 @@ public class SummonMinion : Minion
             {
                 // A random turn of up to ±180 degrees (±0.5 * 360).
                 float z = MyUtility.random(-0.5f, 0.5f) * 360f;
-                this.dir = (Vector2)(Quaternion.Euler(0f, 0f, z) * this.dir);
+                this.dir = Quaternion.Euler(0f, 0f, z) * this.dir;
                 if (this.followEnemy)
                 {
                     this.followNearTarget = this.searchNearestPlayer(this.followDisLimit);
@@ -224,7 +219,7 @@ public class SummonMinion : Minion
                         // jitter (±0.125 * 360).
                         z = MyUtility.random(-0.125f, 0.125f) * 360f;
                         this.dir = this.followNearTarget.pos - this.pos;
-                        this.dir = (Vector2)(Quaternion.Euler(0f, 0f, z) * this.dir);
+                        this.dir = Quaternion.Euler(0f, 0f, z) * this.dir;
                     }
                 }
                 // The next change of direction comes after 0.4 to 1.8 seconds.
@@ -303,15 +298,14 @@ public class SummonMinion : Minion
     {
         if (0f < this.blackHoleForce)
         {
-            foreach (object obj2 in this.innerColl.list)
+            foreach (object obj in this.innerColl.list)
             {
-                if (obj2 is Creature)
+                if (obj is Creature)
                 {
-                    Creature creature = obj2 as Creature;
-                    Creature creature2 = creature;
-                    if (creature2 != null)
+                    Creature creature = obj as Creature;
+                    if (creature != null)
                     {
-                        if (creature2.isDead)
+                        if (creature.isDead)
                         {
                             continue;
                         }
@@ -320,8 +314,8 @@ public class SummonMinion : Minion
                             AttackInfo attackInfo = new AttackInfo();
                             attackInfo.owner = this.owner;
                             attackInfo.skill = this.skill;
-                            attackInfo.attackDir = creature2.pos - this.pos;
-                            creature2.hurt(attackInfo);
+                            attackInfo.attackDir = creature.pos - this.pos;
+                            creature.hurt(attackInfo);
                         }
                     }
                 }
@@ -411,8 +405,8 @@ public class SummonMinion : Minion
             {
                 // The award is 2% of the boss's maximum health, truncated. A boss with 1000 health
                 // gives 20.
-                int num = (int)(this.myGame.ruleModule.boss.hpMax * 0.02f);
-                lastAttacker.addBossScore(Mathf.FloorToInt((float)num));
+                int score = (int)(this.myGame.ruleModule.boss.hpMax * 0.02f);
+                lastAttacker.addBossScore(Mathf.FloorToInt(score));
             }
         }
     }
