@@ -200,7 +200,7 @@ public class LobbyModule : ModuleBase
     {
         var text = "Server Error:" + net.getError(errorCode);
         var warning = ui.getUI<WarningUI>();
-        warning.set(text, 0);
+        warning.set(text, (int)WarningType.confirm);
         warning.show();
     }
 
@@ -208,7 +208,7 @@ public class LobbyModule : ModuleBase
     {
         var text = "Client Error:" + net.getError(errorCode);
         var warning = ui.getUI<WarningUI>();
-        warning.set(text, 0);
+        warning.set(text, (int)WarningType.confirm);
         warning.show();
     }
 
@@ -395,19 +395,19 @@ public class LobbyModule : ModuleBase
             if (expel == ExpelType.disconnect)
             {
                 var warning = ui.getUI<WarningUI>();
-                warning.set(getStr("ui_roomList_room_closed"), 0);
+                warning.set(getStr("ui_roomList_room_closed"), (int)WarningType.confirm);
                 warning.show();
             }
             else if (expel == ExpelType.kickOut)
             {
                 var warning = ui.getUI<WarningUI>();
-                warning.set(getStr("ui_roomList_been_kick_out"), 0);
+                warning.set(getStr("ui_roomList_been_kick_out"), (int)WarningType.confirm);
                 warning.show();
             }
             else if (expel == ExpelType.alreadyStarted)
             {
                 var warning = ui.getUI<WarningUI>();
-                warning.set(getStr("ui_warning_gameAlreadyStart"), 0);
+                warning.set(getStr("ui_warning_gameAlreadyStart"), (int)WarningType.confirm);
                 warning.show();
             }
             this.backToLobby();
@@ -454,7 +454,7 @@ public class LobbyModule : ModuleBase
     public void onNATPunchFaild()
     {
         WarningUI warning = ui.getUI<WarningUI>();
-        warning.set(getStr("ui_warning_natPunchFaild"), 0);
+        warning.set(getStr("ui_warning_natPunchFaild"), (int)WarningType.confirm);
         warning.show();
         steam.lobby.leaveLobby();
         ui.getUI<RoomListUI>().enableJoinButton();
@@ -586,7 +586,7 @@ public class LobbyModule : ModuleBase
             if (!lobbyInfo.hasHost)
             {
                 WarningUI warning = ui.getUI<WarningUI>();
-                warning.set(getStr("ui_warning_roomClosed"), 0);
+                warning.set(getStr("ui_warning_roomClosed"), (int)WarningType.confirm);
                 warning.show();
                 ui.getUI<RoomListUI>().enableJoinButton();
                 steam.lobby.leaveLobby();
@@ -595,7 +595,7 @@ public class LobbyModule : ModuleBase
             else if (lobbyInfo.isStarted)
             {
                 WarningUI warning = ui.getUI<WarningUI>();
-                warning.set(getStr("ui_warning_gameAlreadyStart"), 0);
+                warning.set(getStr("ui_warning_gameAlreadyStart"), (int)WarningType.confirm);
                 warning.show();
                 ui.getUI<RoomListUI>().enableJoinButton();
                 steam.lobby.leaveLobby();
@@ -604,7 +604,7 @@ public class LobbyModule : ModuleBase
             else if (lobbyInfo.playerCount >= lobbyInfo.playerCountMax)
             {
                 WarningUI warning = ui.getUI<WarningUI>();
-                warning.set(getStr("ui_roomList_error_full_up"), 0);
+                warning.set(getStr("ui_roomList_error_full_up"), (int)WarningType.confirm);
                 warning.show();
                 ui.getUI<RoomListUI>().enableJoinButton();
                 steam.lobby.leaveLobby();
@@ -629,14 +629,14 @@ public class LobbyModule : ModuleBase
             if (steamError == ((int)EChatRoomEnterResponse.k_EChatRoomEnterResponseDoesntExist))
             {
                 WarningUI warning = ui.getUI<WarningUI>();
-                warning.set(getStr("ui_warning_roomClosed"), 0);
+                warning.set(getStr("ui_warning_roomClosed"), (int)WarningType.confirm);
                 warning.show();
                 ui.getUI<RoomListUI>().enableJoinButton();
             }
             else
             {
                 WarningUI warning = ui.getUI<WarningUI>();
-                warning.set(getStr("Enter Steam Lobby Error : " + steamError), 0);
+                warning.set(getStr("Enter Steam Lobby Error : " + steamError), (int)WarningType.confirm);
                 warning.show();
                 ui.getUI<RoomListUI>().enableJoinButton();
             }

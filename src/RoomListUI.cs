@@ -230,6 +230,6 @@ public class RoomListUI : MyPanel {
 
     void onReturnClick() {
         net.StopMatchMaker();
-        ui.switchPage(11);
+        ui.switchPage(UIPageName.MainMenu);
     }
 }
